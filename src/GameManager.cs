@@ -243,7 +243,7 @@ public class GameManager : MonoBehaviour
     private const int TUTORIAL_STATE_FLICK_POINT = 10;
     private const int TUTORIAL_STATE_EXPLOSION = 11;
     private int currentTutorialState = TUTORIAL_STATE_NONE;
-    private int nextTutorialState = TUTORIAL_STATE_NONE;
+    private int nextTutorialState = TUTORIAL_STATE_WELCOME;
 
     private int SETTING_ON = 1;
     private int SETTING_OFF = 0;
@@ -1210,7 +1210,8 @@ public class GameManager : MonoBehaviour
 						
 						// Picks the turn direction. The far-side player's camera is mirrored, so
 						// the sign starts inverted, and it is flipped back when the target lies
-						// toward negative X.
+						// toward negative X. Player 1 turns left when the target lies to the left
+						// of the aim, wherever the two point.
 						bool inv = !isPlayer1Turn;
 						if (inv)
 						{
@@ -1221,7 +1222,7 @@ public class GameManager : MonoBehaviour
 						}
 						else
 						{
-							if ((targetedirection.x * flickDirection.x >= 0) && (xTargetDir < xFlickDir))
+							if (Vector3.Cross(flickVector, targetedirection).y < 0)
 							{
 								inv = true;	
 							}
@@ -1741,8 +1742,9 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 				{
 					piecePlayer1 = piece.isPlayer1;
 					// The turn also ends when the piece that was played falls off, not only when
-					// it comes to rest.
+					// it comes to rest, even if it falls before it is flicked.
 					endOfTurn = (piece == selectedPiece) ? true : endOfTurn;
+					endOfTurnCalled = endOfTurnCalled && !endOfTurn;
 					piece.DisablePiece();
 
 					//play sound
@@ -1792,6 +1794,7 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 		// exactly when player 2 has none, so if both run out on the same frame player 2 wins.
 		if (!player1Defeat || !player2Defeat) {
 			isPlayer1Winner = !player2Defeat;
+			currentWinner = isPlayer1Winner ? WINNER.WHITE : WINNER.BLACK;
 			ChangeState(STATE_END_OF_GAME);
 		}
 	}
@@ -1993,6 +1996,7 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 			selectedPiece.Pickup();
 			// WaitForSeconds uses scaled time, so pausing, which sets timeScale to 0, also delays
 			// this end of turn.
+			endOfTurnCalled = false;
 			StartCoroutine("DelayedEndOfTurn");
 		}
 	}
@@ -2365,8 +2369,8 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 	private void EndOfTurn()
 	{
 		// Guards against repeated calls in one turn. UpdateEndOfTurn can fire on several frames,
-		// and the tutorial and the coroutine also call it. FlickPiece clears this flag, so one
-		// flick yields at most one turn change.
+		// and the tutorial and the coroutine also call it. FlickPiece and PickupSelectedPiece clear
+		// this flag, so one flick or pickup yields at most one turn change.
 		if (endOfTurnCalled)
 		{
 			return;
