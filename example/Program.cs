@@ -15,12 +15,13 @@ public static class Host
 	public static void Main(string[] args)
 	{
 		string testPiece = null;
-		for (int i = 0; i + 1 < args.Length; i += 2)
+		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			testPiece = args[i] == "--test-piece" ? args[i + 1] : testPiece;
 			PlayerPrefs.path = args[i] == "--prefs" ? args[i + 1] : PlayerPrefs.path;
 		}
 		Scene.Build(testPiece);
+		Scene.game.EnableADS = Array.IndexOf(args, "--no-ads") < 0;
 		Do("wait 0.2");
 		string line = "show";
 		while (PlayerLoop.isRunning && line != null)

@@ -265,6 +265,8 @@ namespace UnityEngine
 			if (impulse / struck.mass > TIP_SPEED && Vector3.Dot(t.up, Vector3.up) > 0.5f)
 			{
 				t.rotation = Quaternion.AngleAxis(90, Vector3.Cross(Vector3.up, bStruck ? n : -n)) * t.rotation;
+				// Half its speed goes into the fall.
+				struck.velocity = struck.velocity * 0.5f;
 			}
 		}
 	}

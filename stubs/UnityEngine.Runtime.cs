@@ -175,6 +175,11 @@ namespace UnityEngine
 	{
 		private static System.Random generator = new System.Random();
 
+		public static void InitState(int seed)
+		{
+			generator = new System.Random(seed);
+		}
+
 		public static float Range(float min, float max)
 		{
 			return min + (float)generator.NextDouble() * (max - min);
