@@ -47,6 +47,17 @@ public abstract class GameTest : IDisposable
 		return Host.Do("show");
 	}
 
+	// Waits, a tenth of a second at a time, until the screen shows the text.
+	protected static string WaitFor(string text, float seconds)
+	{
+		string screen = Do();
+		for (float waited = 0; !screen.Contains(text) && waited < seconds; waited += 0.1f)
+		{
+			screen = Do("wait 0.1");
+		}
+		return screen;
+	}
+
 	protected static Piece Piece(string name)
 	{
 		return Scene.pieces.Find(p => p.name == name);

@@ -125,6 +125,18 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void ASelectedPieceThatFallsOffBeforeItsFlickEndsTheTurn()
+	{
+		HumanVsHuman();
+		Select("White1");
+		Flick(60);
+		Select("Black8");
+		Piece("Black8").GetComponent<Rigidbody>().AddForceAtPosition(new Vector3(8, 0, 0), Vector3.zero, ForceMode.Impulse);
+		Assert.Contains("textPlayerIndicator \"Player 1\"", Do("wait 3"));
+		Assert.False(Piece("Black8").isPieceEnabled());
+	}
+
+	[Fact]
 	public void WhenPlayer2HasNoUsablePieceTheResultScreenShowsPlayer1AndItsButtonsWork()
 	{
 		HumanVsHuman();
