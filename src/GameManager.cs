@@ -1744,7 +1744,7 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 					// The turn also ends when the piece that was played falls off, not only when
 					// it comes to rest, even if it falls before it is flicked.
 					endOfTurn = (piece == selectedPiece) ? true : endOfTurn;
-					endOfTurnCalled = endOfTurnCalled && !endOfTurn;
+					endOfTurnCalled = endOfTurnCalled && piece != selectedPiece;
 					piece.DisablePiece();
 
 					//play sound
@@ -1994,9 +1994,9 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 	{
 		if (selectedPiece != null) {
 			selectedPiece.Pickup();
+			endOfTurnCalled = false;
 			// WaitForSeconds uses scaled time, so pausing, which sets timeScale to 0, also delays
 			// this end of turn.
-			endOfTurnCalled = false;
 			StartCoroutine("DelayedEndOfTurn");
 		}
 	}

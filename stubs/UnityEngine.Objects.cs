@@ -214,7 +214,7 @@ namespace UnityEngine
 		public Vector3 localEulerAngles
 		{
 			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
+			set { localRotation = Quaternion.Euler(value.x, value.y, value.z); }
 		}
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
