@@ -21,7 +21,8 @@ public class TutorialTests : GameTest
 		Assert.Contains("textInfoBody \"Remember: longer the swipe stronger the Flick!\"", screen);
 		Assert.DoesNotContain("\"CPU\"", screen);
 		Assert.Contains("textPlayerIndicator \"CPU\"", Do("click buttonInfoNext"));
-		Assert.Contains("textInformation \"Pinch to zoom!\"", WaitFor("\"Player 1\"", 60));
+		WaitFor("\"Player 1\"", 60);
+		Assert.Contains("textInformation \"Pinch to zoom!\"", Do("wait 0.1"));
 		Assert.Contains("textInformation \"Pinch to zoom!\"", Do("scroll 1"));
 		Assert.Contains("textInformation \"Drag to move around!\"", Do("wait 0.6"));
 		Assert.Contains("textInformation \"Drag to move around!\"", Do("swipe 300 300 600 300"));
