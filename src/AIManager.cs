@@ -55,8 +55,13 @@ public class AIManager : MonoBehaviour
 		}
 	}
 
+	// A chosen piece that has left the game since is chosen again.
 	public bool isThinkingDone()
 	{
+		if (selectedPiece != null && !selectedPiece.isPieceEnabled())
+		{
+			AIStartTurn();
+		}
 		return selectedPiece != null;
 	}
 

@@ -65,7 +65,7 @@ public class CpuTests : GameTest
 		Assert.Same(Piece("Black3"), ai.getSelectedPiece());
 		Assert.Same(Piece("White3"), ai.getTargetPiece());
 		Piece("Black3").DisablePiece();
-		ai.AIStartTurn();
+		Assert.True(ai.isThinkingDone());
 		Assert.NotSame(Piece("Black3"), ai.getSelectedPiece());
 		ai.AIEndTurn();
 		Assert.False(ai.isThinkingDone());
