@@ -199,6 +199,13 @@ public class PlayTests : GameTest
 		Select("White1");
 		Flick(60);
 		Assert.DoesNotContain("hudGameplay turned", Do("key Escape", "click buttonIGMMenu"));
+		Do("click buttonPlay", "wait 1");
+		Select("White1");
+		Assert.Contains("hudGameplay turned 180", Flick(60));
+		Scene.pieces.FindAll(p => p.isPlayer1).ForEach(Lay);
+		string screen = Do("wait 0.5");
+		Assert.Contains("textResultScreenTitle \"Player 2 wins!\"", screen);
+		Assert.DoesNotContain("hudGameplay turned", screen);
 	}
 
 	[Fact]
