@@ -636,22 +636,22 @@ public class GameManager : MonoBehaviour
 				ChangeState(STATE_MENU);
 			}
 			SoundManager.instance.PlayMusic(musicTitle, true);
-		}
-		Vector3 panMinLimitPos = cameraFollower.WorldToViewportPoint(new Vector3(0, 0, 0));
-		Vector3 panMaxLimitPos = cameraFollower.WorldToViewportPoint(new Vector3(PANLIMITX, 0, PANLIMITZ));
-		float panScreenLimitX = panMaxLimitPos.x - panMinLimitPos.x;
-		float panScreenLimitZ = panMaxLimitPos.z - panMinLimitPos.z;
-		// This runs on every frame spent in the initialize state, not only at INIT. It rescales
-		// the pan limits to the viewport span of the board area. For example, a span of 0.65
-		// truncates to 6, giving 20 / 6 * 3 = 10.
-		if(panScreenLimitX > 0.3)
-		{
-			PANLIMITX = PANLIMITX/((int)(panScreenLimitX*10))*3;
-		}
-		if(panScreenLimitX > 8)
-		{
-			PANLIMITZ = PANLIMITZ / ((int)panScreenLimitZ) * 8;
+			Vector3 panMinLimitPos = cameraFollower.WorldToViewportPoint(new Vector3(0, 0, 0));
+			Vector3 panMaxLimitPos = cameraFollower.WorldToViewportPoint(new Vector3(PANLIMITX, 0, PANLIMITZ));
+			float panScreenLimitX = panMaxLimitPos.x - panMinLimitPos.x;
+			float panScreenLimitZ = panMaxLimitPos.z - panMinLimitPos.z;
+			// This runs once, at INIT, and not again on the EXIT frame. It rescales the pan limits
+			// to the viewport span of the board area. For example, a span of 0.65 truncates to 6,
+			// giving 20 / 6 * 3 = 10.
+			if(panScreenLimitX > 0.3)
+			{
+				PANLIMITX = PANLIMITX/((int)(panScreenLimitX*10))*3;
+			}
+			if(panScreenLimitZ > 8)
+			{
+				PANLIMITZ = PANLIMITZ / ((int)panScreenLimitZ) * 8;
 
+			}
 		}
 
 	}
@@ -1815,9 +1815,10 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
         }
         else if (currentStateAction == STATE_ACTION_UPDATE)
         {
+            // BACK KEY: resumes as the button does, also after a visit to settings.
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                TriggerBackButtonPressed();
+                TriggerActionResume();
             }
         }
         else if (currentStateAction == STATE_ACTION_EXIT)
@@ -2032,7 +2033,7 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 			Vector3 endPosition = flickDirection * pieceDirectionMarkLength;
 			Vector3 endPoint = origin + endPosition;
 			RaycastHit hit = new RaycastHit();
-			bool hitted = Physics.Raycast(origin, endPosition, out hit);
+			bool hitted = Physics.Raycast(origin, endPosition, out hit, pieceDirectionMarkLength);
 			if (hitted) {
 				GameObject hitGameObject = hit.transform.gameObject;
 				if (hitGameObject != null) {
@@ -2489,10 +2490,10 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 		SoundManager.instance.PlaySfx(sfxButton);
 		if (ShouldDisplayTutorial())
 		{
-			// Replays the step before the current one. Its case sets nextTutorialState back to the
-			// current step, so the hint or lock set-up is shown again after the pause menu. From
-			// TUTORIAL_STATE_NONE this gives -2, which matches no case and only stores -2.
-			SetupTutorialState(currentTutorialState - 1);
+			// Queues the current step again, so the INIT of the state resumed below shows its hint
+			// or lock set-up again after the pause menu. The step before is not replayed, since the
+			// clean-up step would pass the turn.
+			nextTutorialState = currentTutorialState;
 		}
 		EnableFollowCamera();
 		ChangeState(stateBeforePause);
@@ -2643,8 +2644,9 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 	public void GoToMainMenu()
 	{
 		
-		// Undoes the 180-degree HUD flip applied for player 2 when board rotation is off.
-		if (!isBoardRotation && !isPlayer1Turn) {
+		// Undoes the 180-degree HUD flip applied for player 2 when board rotation is off. The
+		// result screen has undone it already.
+		if (!isBoardRotation && !isPlayer1Turn && currentState != STATE_END_OF_GAME) {
 			RectTransform rotateBoard = GUIManager.instance.hudGameplay.GetComponent<RectTransform>();
 			rotateBoard.Rotate(Vector3.forward, 180);
 		}
@@ -2694,7 +2696,7 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 		SoundManager.instance.PlaySfx(sfxButton);
 
 		
-		if (!isBoardRotation && !isPlayer1Turn) {
+		if (!isBoardRotation && !isPlayer1Turn && currentState != STATE_END_OF_GAME) {
 			RectTransform rotateBoard = GUIManager.instance.hudGameplay.GetComponent<RectTransform>();
 			rotateBoard.Rotate(Vector3.forward, 180);
 		}

@@ -114,9 +114,9 @@ namespace UnityEngine
 			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
 		{
-			return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
 		}
 
 		// The nearest hit on an active collider whose layer is in the mask, not counting one that

@@ -183,6 +183,7 @@ public class PlayTests : GameTest
 		screen = Do("key Escape", "click buttonIGMRestart");
 		Assert.Contains("White4 player 1 (-0.75, 1.00, -6.00)", screen);
 		Assert.Contains("textPlayerIndicator \"Player 1\"", screen);
+		Assert.Contains("camera: Camera - Piece", Do("key Escape", "click buttonIGMSettings", "click buttonSettingsBack", "key Escape"));
 		Assert.Contains("buttonPlay", Do("key Escape", "click buttonIGMMenu"));
 	}
 
@@ -206,6 +207,11 @@ public class PlayTests : GameTest
 		string screen = Do("wait 0.5");
 		Assert.Contains("textResultScreenTitle \"Player 2 wins!\"", screen);
 		Assert.DoesNotContain("hudGameplay turned", screen);
+		Assert.DoesNotContain("hudGameplay turned", Do("click buttonResultScreenRestart", "wait 1"));
+		Select("White1");
+		Flick(60);
+		Scene.pieces.FindAll(p => p.isPlayer1).ForEach(Lay);
+		Assert.DoesNotContain("hudGameplay turned", Do("wait 0.5", "click buttonResultScreenMenu"));
 	}
 
 	[Fact]

@@ -23,6 +23,7 @@ public class TutorialTests : GameTest
 		Assert.Contains("textPlayerIndicator \"CPU\"", Do("click buttonInfoNext"));
 		WaitFor("\"Player 1\"", 60);
 		Assert.Contains("textInformation \"Pinch to zoom!\"", Do("wait 0.1"));
+		Assert.Contains("textPlayerIndicator \"Player 1\"", Do("key Escape", "click buttonIGMResume"));
 		Assert.Contains("textInformation \"Pinch to zoom!\"", Do("scroll 1"));
 		Assert.Contains("textInformation \"Drag to move around!\"", Do("wait 0.6"));
 		Assert.Contains("textInformation \"Drag to move around!\"", Do("swipe 300 300 600 300"));
