@@ -120,7 +120,7 @@ public static class Scene
 		BuildPieces(game);
 
 		selector = AddSelector(GameManager.PIECE_SELECTOR, GameManager.PIECE_SELECTOR_MARK, GameManager.PIECE_SELECTOR_LIGHT);
-		AddSelector(GameManager.PIECE_SELECTOR_HIT_HIGHLIGHT, GameManager.PIECE_SELECTOR_HIT_HIGHTLIGHT_MARK, GameManager.PIECE_SELECTOR_HIT_LIGHT);
+		AddSelector(GameManager.PIECE_SELECTOR_HIT_HIGHLIGHT, GameManager.PIECE_SELECTOR_HIT_HIGHLIGHT_MARK, GameManager.PIECE_SELECTOR_HIT_LIGHT);
 		new GameObject(GameManager.PIECE_DIRECTION_MARK, typeof(LineRenderer));
 		swipePath = new GameObject(GameManager.SWIPE_PATH, typeof(LineRenderer)).GetComponent<LineRenderer>();
 

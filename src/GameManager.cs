@@ -43,7 +43,7 @@ public class GameManager : MonoBehaviour
 	public const string LAYER_BOARD = "Board";
 	//
 	public const string PIECE_SELECTOR_HIT_HIGHLIGHT = "Piece - Hit Highlight";
-	public const string PIECE_SELECTOR_HIT_HIGHTLIGHT_MARK = "Hit Highlight - Mark";
+	public const string PIECE_SELECTOR_HIT_HIGHLIGHT_MARK = "Hit Highlight - Mark";
 	public const string PIECE_SELECTOR_HIT_LIGHT = "Hit Highlight - Light";
 	//
 	public const string PIECE_SELECTOR = "Piece Selector";
@@ -200,7 +200,7 @@ public class GameManager : MonoBehaviour
     private int currentState = STATE_NONE;
     private const int SUBSTATE_FLICK_TRANSITION = 0;
     private const int SUBSTATE_FLICK_ROTATING = 1;
-    private const int SUBSTATE_FLICK_SWIPIN = 2;
+    private const int SUBSTATE_FLICK_SWIPING = 2;
     private const int SUBSTATE_FLICK_PICKUP = 3;
 
     private bool isStartupTips = true;
@@ -313,7 +313,7 @@ public class GameManager : MonoBehaviour
 	private float PANLIMITZ = 12f;
 	private bool significantMovement = false;
 	private float touchSpeed = DEFAULT_SPEED_PAN;
-	private const float TIME_DOUBLEC_CLICK_THRESHOLD = 0.3f;
+	private const float TIME_DOUBLE_CLICK_THRESHOLD = 0.3f;
 
 	private Vector3 swipeVector;
 
@@ -367,7 +367,7 @@ public class GameManager : MonoBehaviour
 
 		pieceHitHighlight = GameObject.Find(PIECE_SELECTOR_HIT_HIGHLIGHT);
 		pieceHitHighlightLight = GameObject.Find(PIECE_SELECTOR_HIT_LIGHT);
-		pieceHitHighlightMark = GameObject.Find(PIECE_SELECTOR_HIT_HIGHTLIGHT_MARK);
+		pieceHitHighlightMark = GameObject.Find(PIECE_SELECTOR_HIT_HIGHLIGHT_MARK);
 		
 		pieceSelector = GameObject.Find(PIECE_SELECTOR);
 		pieceSelectorMark = GameObject.Find(PIECE_SELECTOR_MARK);
@@ -883,7 +883,7 @@ public class GameManager : MonoBehaviour
 				// requires a selected piece, which the tap-to-select step provides.
 				Vector3 selectedPieceScreenPos = Camera.main.WorldToScreenPoint(selectedPiece.gameObject.transform.position);
 				Vector3 endScreenPos = AIManager.GetRandomSwipeEndPosition(selectedPieceScreenPos, false);
-                initautoSwipe(selectedPieceScreenPos, endScreenPos, SWIPE_MODE_LINE, LIMIT_FLICK_TIME);
+                initAutoSwipe(selectedPieceScreenPos, endScreenPos, SWIPE_MODE_LINE, LIMIT_FLICK_TIME);
 				nextTutorialState = TUTORIAL_STATE_FLICK_CONGRATS;
 				break;
 				
@@ -1157,9 +1157,9 @@ public class GameManager : MonoBehaviour
 				else if (currentSubState == SUBSTATE_FLICK_ROTATING)
 				{
 					Piece target = currentAIScript.getTargetPiece();
-					Vector3 targetedirection = target.transform.position - selectedPiece.transform.position;
-					targetedirection.y = 0f;
-					targetedirection.Normalize();
+					Vector3 targetDirection = target.transform.position - selectedPiece.transform.position;
+					targetDirection.y = 0f;
+					targetDirection.Normalize();
 					
 					int SubstatGuideRotation = 1;
 					
@@ -1167,10 +1167,10 @@ public class GameManager : MonoBehaviour
 					
 					// Directions are scaled by 10 and truncated, so small differences in X below
 					// 0.1 compare as equal.
-					int xTargetDir = (int)(targetedirection.x * 10);
+					int xTargetDir = (int)(targetDirection.x * 10);
 					int xFlickDir = (int)(flickDirection.x * 10);
 					
-					float dotFlickTarget = Vector3.Dot(targetedirection, flickVector);
+					float dotFlickTarget = Vector3.Dot(targetDirection, flickVector);
 					
 					float ROTATION_SPEED =  0.5f;
 					// A dot product above 0.99 means the aim is within about 8 degrees of the
@@ -1193,8 +1193,8 @@ public class GameManager : MonoBehaviour
 							}
 							if (currentAIScript.isSwipeReady())
 							{
-								initautoSwipe(currentAIScript.getSwipeStart(), currentAIScript.getSwipeEnd(), SWIPE_MODE_LINE, currentAIScript.getSwipeSpeed());
-								currentSubState = SUBSTATE_FLICK_SWIPIN;
+								initAutoSwipe(currentAIScript.getSwipeStart(), currentAIScript.getSwipeEnd(), SWIPE_MODE_LINE, currentAIScript.getSwipeSpeed());
+								currentSubState = SUBSTATE_FLICK_SWIPING;
 								SoundManager.instance.PlaySfx(sfxSwipe);
 							}
 						}
@@ -1215,14 +1215,14 @@ public class GameManager : MonoBehaviour
 						bool inv = !isPlayer1Turn;
 						if (inv)
 						{
-							if (targetedirection.x < 0.1f)
+							if (targetDirection.x < 0.1f)
 							{
 								inv = false;
 							}
 						}
 						else
 						{
-							if (Vector3.Cross(flickVector, targetedirection).y < 0)
+							if (Vector3.Cross(flickVector, targetDirection).y < 0)
 							{
 								inv = true;	
 							}
@@ -1231,7 +1231,7 @@ public class GameManager : MonoBehaviour
 						followCameraScript.HandleRotationMovement(inv ? -ROTATION_SPEED : ROTATION_SPEED, 0);
 					}
 				}
-				else if (currentSubState == SUBSTATE_FLICK_SWIPIN)
+				else if (currentSubState == SUBSTATE_FLICK_SWIPING)
 				{
 					if (updateAutoSwipe())
 					{
@@ -1288,7 +1288,7 @@ public class GameManager : MonoBehaviour
 		{
 			// Two presses less than 0.3 s apart reset the camera. lastClickTime is updated on
 			// every press, so a triple tap resets twice.
-			if ((Time.time - lastClickTime) < TIME_DOUBLEC_CLICK_THRESHOLD)
+			if ((Time.time - lastClickTime) < TIME_DOUBLE_CLICK_THRESHOLD)
 			{
 				reset = true;
 			}
@@ -1397,7 +1397,7 @@ public class GameManager : MonoBehaviour
 				zPos += (-1f * zMov * touchSpeed);
 				zPos = Mathf.Abs(zPos);
 
-				float factorm = 1f;
+				float edgePosition = 1f;
 				if (xPos < PANLIMITX)
 				{
 					cameraPieceRoot.transform.Translate(cameraPieceRoot.transform.right * xMov * touchSpeed);
@@ -1406,10 +1406,10 @@ public class GameManager : MonoBehaviour
 				{
 					// Past the limit the camera is put back 0.1 inside it. The side is taken from
 					// the sign of this frame's drag, not from the current position.
-					factorm = (xMov < 0) ? -1 : 1;
-					factorm *= PANLIMITX - 0.1f;
+					edgePosition = (xMov < 0) ? -1 : 1;
+					edgePosition *= PANLIMITX - 0.1f;
 					Vector3 v = cameraPieceRoot.transform.position;
-					v.x = factorm;
+					v.x = edgePosition;
 					cameraPieceRoot.transform.position = v;
 				}
 				if (zPos < PANLIMITZ)
@@ -1418,10 +1418,10 @@ public class GameManager : MonoBehaviour
                 }
 				else
 				{
-					factorm = (zMov < 0) ? 1 : -1;
-					factorm *= PANLIMITZ - 0.1f;
+					edgePosition = (zMov < 0) ? 1 : -1;
+					edgePosition *= PANLIMITZ - 0.1f;
 					Vector3 v = cameraPieceRoot.transform.position;
-					v.z = factorm;
+					v.z = edgePosition;
 					cameraPieceRoot.transform.position = v;
 				
 				}
@@ -1434,7 +1434,7 @@ public class GameManager : MonoBehaviour
 	}
 	
 	
-private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float duration) {
+private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float duration) {
 
 	currentFlickTime = 0;
 
@@ -1536,8 +1536,8 @@ private void initautoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 				// A drag that stays within 2% of the screen height vertically is read as sideways
 				// aiming. From then on it keeps rotating until release, even if it later moves
 				// vertically. A value of exactly 0 does not start rotation.
-				float dragWarioo = Mathf.Abs((currentPointer.y - pointerStart.y) / Screen.height);
-				if (movingCamera || ((dragWarioo < 0.02) && dragWarioo != 0)) {
+				float verticalDragRatio = Mathf.Abs((currentPointer.y - pointerStart.y) / Screen.height);
+				if (movingCamera || ((verticalDragRatio < 0.02) && verticalDragRatio != 0)) {
 					float axis = Input.GetAxis("Mouse X");
 					
 					// INVERTED PLAYER MOVEMENT
