@@ -1781,19 +1781,18 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 	
 	private void UpdateEndOfGame()
 	{
-		bool player1Defeat = false;
+		bool player1HasUsablePiece = false;
 		// The empty body is deliberate. The flag is recomputed after each index and the loop stops
-		// at the first usable piece, so true means "at least one usable piece remains", despite
-		// the name. An empty list leaves it false.
-		for (int i = 0; !player1Defeat && i < player1Pieces.Count; player1Defeat = CanUsePiece(player1Pieces[i]), i++) {}
+		// at the first usable piece. An empty list leaves it false.
+		for (int i = 0; !player1HasUsablePiece && i < player1Pieces.Count; player1HasUsablePiece = CanUsePiece(player1Pieces[i]), i++) {}
 		
-		bool player2Defeat = false;
-		for (int i = 0; !player2Defeat && i < player2Pieces.Count; player2Defeat = CanUsePiece(player2Pieces[i]), i++) {}
+		bool player2HasUsablePiece = false;
+		for (int i = 0; !player2HasUsablePiece && i < player2Pieces.Count; player2HasUsablePiece = CanUsePiece(player2Pieces[i]), i++) {}
 		
 		// The game ends as soon as either side has no usable piece left. The winner is player 1
-		// exactly when player 2 has none, so if both run out on the same frame player 2 wins.
-		if (!player1Defeat || !player2Defeat) {
-			isPlayer1Winner = !player2Defeat;
+		// exactly when player 2 has none, so if both run out on the same frame player 1 wins.
+		if (!player1HasUsablePiece || !player2HasUsablePiece) {
+			isPlayer1Winner = !player2HasUsablePiece;
 			currentWinner = isPlayer1Winner ? WINNER.WHITE : WINNER.BLACK;
 			ChangeState(STATE_END_OF_GAME);
 		}
@@ -2109,10 +2108,10 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 	}
 	
 	/// <summary>
-	/// Here allow being true means hide. The piece is made see-through or invisible, moved to
-	/// Ignore Raycast so taps reach what is behind it, and its mark is turned off.
+	/// A hidden piece is made see-through or invisible, moved to Ignore Raycast so taps reach
+	/// what is behind it, and its mark is turned off.
 	/// </summary>
-	private void SeeThroughGameObject(Piece target, bool allow)
+	private void SeeThroughGameObject(Piece target, bool hide)
 	{
 		if (target != null && target.isPieceEnabled())
 		{
@@ -2121,15 +2120,15 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 			if (isTransparencyOcclusion)
 			{
 				target.setPieceVisibility(true);
-				renderer.material = allow ? materialPieceNotvisible : (target.isPlayer1 ? materialPieceVisible : materialPieceVisiblePlayer2);
+				renderer.material = hide ? materialPieceNotvisible : (target.isPlayer1 ? materialPieceVisible : materialPieceVisiblePlayer2);
 			}
 			else
 			{
-				target.setPieceVisibility(!allow);
+				target.setPieceVisibility(!hide);
 				renderer.material = target.isPlayer1 ? materialPieceVisible : materialPieceVisiblePlayer2;	
 			}
 
-			target.gameObject.layer = allow ? LayerMask.NameToLayer(LAYER_IGNORE_RAYCAST) : LayerMask.NameToLayer(LAYER_PIECE);
+			target.gameObject.layer = hide ? LayerMask.NameToLayer(LAYER_IGNORE_RAYCAST) : LayerMask.NameToLayer(LAYER_PIECE);
 
 			PieceMark pieceMark = target.gameObject.GetComponentInChildren<PieceMark>();
 			if (pieceMark != null)
@@ -2137,7 +2136,7 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 				Renderer pieceMarkRenderer = pieceMark.GetComponentInChildren<Renderer>();
 				if (pieceMarkRenderer != null)
 				{
-					pieceMarkRenderer.enabled = !allow;
+					pieceMarkRenderer.enabled = !hide;
 				}
 			}
 		}
