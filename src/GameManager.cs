@@ -1018,8 +1018,6 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	private void UpdateInputSync()
 	{
-		bool click = false;		
-		
 		bool pressed = false;
 		bool release = false;		
 		
@@ -1161,14 +1159,7 @@ public class GameManager : MonoBehaviour
 					targetDirection.y = 0f;
 					targetDirection.Normalize();
 					
-					int SubstatGuideRotation = 1;
-					
 					Vector3 flickVector = new Vector3(flickDirection.x, 0, flickDirection.z);
-					
-					// Directions are scaled by 10 and truncated, so small differences in X below
-					// 0.1 compare as equal.
-					int xTargetDir = (int)(targetDirection.x * 10);
-					int xFlickDir = (int)(flickDirection.x * 10);
 					
 					float dotFlickTarget = Vector3.Dot(targetDirection, flickVector);
 					
