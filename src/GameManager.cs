@@ -149,7 +149,7 @@ public class GameManager : MonoBehaviour
     [Header("AI Setting")]
     public GameObject blackAI = null;
     public GameObject whiteAI = null;
-    private int currentPlayer = 0;
+    private int currentPlayer = IS_HUMAN;
 
     public PLAYMODE playMode = PLAYMODE.HUMAN_CPU;
 
@@ -263,7 +263,7 @@ public class GameManager : MonoBehaviour
     private const int SWIPE_MODE_LINE = 0;
 
     private List<Vector3> swipePathPoints = new List<Vector3>();
-    private int swipeLineMode = -1;
+    private int swipeLineMode = SWIPE_MODE_NONE;
     private float swipeAutoDuration = 0f;
     private Vector3 targetPointer = Vector3.zero;
 
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour
 	private const int POINTER_STATE_DOWN = 0;
 	private int POINTER_STATE_HELD = 1;
 	private int POINTER_STATE_UP = 2;
-	private int inputStateSync = 0;
+	private int inputStateSync = SYNC_NONE;
 
 	private const int SYNC_NONE = 0;
 	private const int SYNC_PRESSED = 1;
@@ -1328,7 +1328,7 @@ public class GameManager : MonoBehaviour
             // height of 8.5 gives 30 * (4.5 / 9) = 15, plus 60 gives 75. It is clamped to the 60
             // to 90 range outside the 4 to 13 height band.
             float fov = 30.0f * ((currentZOOMValue - MIN_ZOOM_VALUE) / (MAX_ZOOM_VALUE - MIN_ZOOM_VALUE));
-            fov = Mathf.Clamp(fov + 60f, 60.0f, 90.0f);
+            fov = Mathf.Clamp(fov + MIN_FIELD_OF_VIEW, MIN_FIELD_OF_VIEW, MAX_FIELD_OF_VIEW);
             Camera.main.fieldOfView = fov;
             
 			zoomed = true;
@@ -1469,7 +1469,7 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
 				Debug.Log("end " + worldEnd +" start " + worldStart + " delta " + swipeDelta + " inv " + inv);
 				// Marks the auto swipe finished, so later calls fall straight through and return
 				// false.
-				swipeLineMode = -1;
+				swipeLineMode = SWIPE_MODE_NONE;
 				return true;
 			}
 			
@@ -2609,7 +2609,7 @@ private void initAutoSwipe(Vector3 startPoint, Vector3 endPoint, int type, float
         {
             SoundManager.instance.PlayMusic(musicTitle, true);
         }
-        PlayerPrefs.SetInt(PLAYER_PREFERENCES.SOUND.ToString(), SoundManager.instance.soundOn ? 1 : 0);
+        PlayerPrefs.SetInt(PLAYER_PREFERENCES.SOUND.ToString(), SoundManager.instance.soundOn ? SETTING_ON : SETTING_OFF);
         SetSoundSprite();
     }
 
