@@ -1376,7 +1376,7 @@ public class GameManager : MonoBehaviour
 				float xPos = cameraPieceRoot.transform.position.x;
 				float zPos = cameraPieceRoot.transform.position.z;
                 
-				// NEW FEATURE - ROTATE TO MATCH THE PLAYER
+				// ROTATE TO MATCH THE PLAYER
 				int factor = (isPlayer1Turn || !isBoardRotation) ? 1 : -1;
 				xMov *= factor;
 				zMov *= factor;
